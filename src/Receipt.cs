@@ -105,8 +105,8 @@ namespace FileWatcher
 			catch(Exception e)
 			{
 				// On any parse failure the document id falls back to the XML file name without its
-				// four-character extension, for example C:\Images\R100.xml gives R100.
-				xmlDoc = xmlFullName.Substring(xmlFullName.LastIndexOf("\\")+1,xmlFullName.Length-5-xmlFullName.LastIndexOf("\\"));
+				// extension, for example C:\Images\R100.xml gives R100.
+				xmlDoc = Path.GetFileNameWithoutExtension(xmlFullName);
 				Manager.logEntry(string.Format("Error: {0}\n\nReceipt ID: {1}",e.ToString(),xmlDoc));
 			} 
 			finally
