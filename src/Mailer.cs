@@ -1,4 +1,3 @@
-using System;
 using System.Net.Mail;
 
 namespace FileWatcher
@@ -24,8 +23,10 @@ namespace FileWatcher
 		public void Send()
 		{
 			string body = System.IO.File.ReadAllText(string.Format(reg.WatchPath + docId + ".rej"));
-			SmtpClient client = new SmtpClient(reg.MailServer);
-			client.Send(reg.MailFrom, reg.MailTo, string.Format("FileWatcher AX import rejected receipt " + docId), body);
+			using(SmtpClient client = new SmtpClient(reg.MailServer))
+			{
+				client.Send(reg.MailFrom, reg.MailTo, string.Format("FileWatcher AX import rejected receipt " + docId), body);
+			}
 		}
 	}
 }
