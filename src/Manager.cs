@@ -249,6 +249,7 @@ namespace FileWatcher
 			}
 			catch (Exception exc)
 			{
+				button1.Enabled=true;
 				logEntry(string.Format("Error: {0}",exc.ToString()));
 			}
 
@@ -349,6 +350,7 @@ namespace FileWatcher
 			System.Diagnostics.EventLog log = new System.Diagnostics.EventLog();
 			log.Source="FileWatcher AX";
 			log.WriteEntry(logEntry, System.Diagnostics.EventLogEntryType.Error);
+			log.Dispose();
 		}
 
 		/// <summary>

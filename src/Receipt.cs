@@ -56,13 +56,13 @@ namespace FileWatcher
 			try
 			{
 				// Read pulls the text node after each start tag, so an element only gets a value
-				// when text follows it directly; an empty or nested element gets whatever node
-				// comes next.
+				// when text follows it directly; an empty <ELEMENT/> is skipped and its field
+				// stays null.
 				reader.MoveToContent();
 				while(reader.Read())
 				{
 					XmlNodeType nType = reader.NodeType;
-					if(nType == XmlNodeType.Element)
+					if(nType == XmlNodeType.Element && !reader.IsEmptyElement)
 					{
 						switch(reader.Name)
 						{
@@ -95,9 +95,9 @@ namespace FileWatcher
 						}
 					}
 				}
-				// DOCID is used to build file paths in the watch and archive folders, so a value
-				// that holds a directory part or is made only of dots is rejected.
-				if(xmlDoc != null && (xmlDoc != Path.GetFileName(xmlDoc) || xmlDoc.Trim('.').Length == 0))
+				// DOCID is used to build file paths in the watch and archive folders, so a missing
+				// value, or one that holds a directory part or is made only of dots, is rejected.
+				if(xmlDoc == null || xmlDoc != Path.GetFileName(xmlDoc) || xmlDoc.Trim('.').Length == 0)
 				{
 					throw new XmlException(string.Format("DOCID is not a valid file name: {0}", xmlDoc));
 				}
@@ -131,10 +131,12 @@ namespace FileWatcher
 					// index file that the import tool reads.
 					sw.WriteLine("{0},{1},{2},{3},{4}@{5}",xmlTeller,xmlAccount,xmlDate,xmlDocType,xmlSeq,string.Format(reg.WatchPath + xmlDoc + ".pdf"));
 					sw.Close(); 
-					// Waits with no time limit for the matching PDF; if it never appears the
-					// handler, and the UI thread with it, never returns.
+					// Waits up to 30 seconds for the matching PDF; if it does not appear the import
+					// is not run, the error is logged and the XML stays in the watch folder.
+					int wait = 0;
 					while(!System.IO.File.Exists(string.Format(reg.WatchPath + xmlDoc + ".pdf")))
 					{
+						if(wait++ == 120) throw new FileNotFoundException("No PDF for the receipt after 30 seconds", string.Format(reg.WatchPath + xmlDoc + ".pdf"));
 						System.Threading.Thread.Sleep(250);
 					}
 					Process p = new Process();
@@ -153,6 +155,7 @@ namespace FileWatcher
 					{
 						System.Threading.Thread.Sleep(250);
 					}
+					p.Close();
 					System.Threading.Thread.Sleep(250);
 				}
 			}

@@ -70,9 +70,8 @@ namespace FileWatcher
 		public Registry() 
 		{
 			RegistryKey key = Microsoft.Win32.Registry.LocalMachine;
-			// Opened read-only, so the SetValue calls below fail if the key already existed and a
-			// value is missing; only a freshly created key is writable here.
-			key = key.OpenSubKey("SOFTWARE\\PelvaTia\\FileWatcher");
+			// Opened writable, so a value missing from an existing key can be written back below.
+			key = key.OpenSubKey("SOFTWARE\\PelvaTia\\FileWatcher", true);
 			if(key == null)
 			{
 				key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SOFTWARE\\PelvaTia\\FileWatcher");
@@ -95,6 +94,7 @@ namespace FileWatcher
 			if(mailTo == null) {key.SetValue("mailTo", @"");mailTo="";}
 			if(mailServer == null) {key.SetValue("mailServer", @"");mailServer="";}
 			if(mailEnabled == null) {key.SetValue("mailEnabled", @"0");mailEnabled="0";}
+			key.Close();
 		}
 
 		/// <summary>
@@ -103,10 +103,11 @@ namespace FileWatcher
 		public void UpdateValue(string key, string val)
 		{
 			RegistryKey RK = Microsoft.Win32.Registry.LocalMachine;
-			// Opened writable, unlike the constructor and reload; this throws if the key does not
-			// exist or the process cannot write to it.
+			// Opened writable, unlike reload; this throws if the key does not exist or the process
+			// cannot write to it.
 			RK = RK.OpenSubKey("SOFTWARE\\PelvaTia\\FileWatcher", true);
 			RK.SetValue(key, val);
+			RK.Close();
 		}
 
 		/// <summary>
@@ -134,6 +135,7 @@ namespace FileWatcher
 			mailTo = (string)key.GetValue("mailTo");
 			mailServer = (string)key.GetValue("mailServer");
 			mailEnabled = (string)key.GetValue("mailEnabled");
+			key.Close();
 		}
 	}
 }

@@ -102,7 +102,9 @@ namespace FileWatcher.Tests
 		[Fact]
 		public void StartWatchesTheWatchPathOrReportsAMissingOne()
 		{
+			Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SOFTWARE\\PelvaTia\\FileWatcher").DeleteValue("mailServer");
 			Assert.Contains("\nIdle - watching " + watch, Control<Label>(Start(), "label1").Text);
+			Assert.Equal("", Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\PelvaTia\\FileWatcher").GetValue("mailServer"));
 			manager.Dispose();
 
 			Settings("watchPath", watch + "missing/");
@@ -111,6 +113,12 @@ namespace FileWatcher.Tests
 			Assert.Equal("Start", Control<Button>(manager, "button1").Text);
 			string log = string.Join("", Array.ConvertAll(Directory.GetFiles(home + "eventlog", "*", SearchOption.AllDirectories), File.ReadAllText));
 			Assert.Contains(watch + "missing/", log);
+
+			Click(manager, "button1_Click");
+			Assert.True(Control<Button>(manager, "button1").Enabled);
+			Directory.CreateDirectory(watch + "missing/");
+			Click(manager, "button1_Click");
+			Assert.EndsWith("\nIdle - watching " + watch + "missing/", Control<Label>(manager, "label1").Text);
 		}
 
 		[Fact]
@@ -163,6 +171,16 @@ namespace FileWatcher.Tests
 
 			Drop("R2", Xml("R2", "***", "ACC1"));
 			Assert.Equal(new[] { "R2.pdf", "R2.xml" }, Archived("R2.0"));
+
+			Drop("R6", Xml("R6", "T1", "").Replace("<ACCOUNT></ACCOUNT>", "<ACCOUNT/>"));
+			Assert.Equal(new[] { "T1,,20261213,DEP,7@" + watch + "R6.pdf" }, File.ReadAllLines(archive + "R6.0/R6.txt"));
+
+			// A PDF that comes only after the 30 seconds' wait is not imported, and the XML stays.
+			new Thread(() => { Thread.Sleep(35000); File.WriteAllText(watch + "R7.pdf", "%PDF"); }) { IsBackground = true }.Start();
+			File.WriteAllText(watch + "R7.xml", Xml("R7", "T1", "ACC1"));
+			Pump(() => File.Exists(archive + "R7.0/R7.txt"));
+			Assert.True(File.Exists(watch + "R7.xml"));
+			Assert.False(File.Exists(watch + "R7.log"));
 		}
 
 		[Fact]
@@ -173,6 +191,8 @@ namespace FileWatcher.Tests
 			Assert.Equal(5, Archived("BAD1.0").Length);
 			Drop("S1", Xml("sub/R1", "T1", "ACC1"));
 			Assert.Equal(5, Archived("S1.0").Length);
+			Drop("S2", Xml("", "T1", "ACC1").Replace("<DOCID></DOCID>", ""));
+			Assert.Equal(5, Archived("S2.0").Length);
 		}
 
 		[Fact]
