@@ -61,34 +61,33 @@ namespace FileWatcher
 				reader.MoveToContent();
 				while(reader.Read())
 				{
-					XmlNodeType nType = reader.NodeType;
-					if(nType == XmlNodeType.Element && !reader.IsEmptyElement)
+					if(reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement)
 					{
 						switch(reader.Name)
 						{
 							case "DOCID":
 								reader.Read();
-								xmlDoc = reader.Value.ToString();
+								xmlDoc = reader.Value;
 								break;
 							case "TELLER":
 								reader.Read();
-								xmlTeller = reader.Value.ToString();
+								xmlTeller = reader.Value;
 								break;
 							case "ACCOUNT":
 								reader.Read();
-								xmlAccount = reader.Value.ToString();
+								xmlAccount = reader.Value;
 								break;
 							case "CUDATE":
 								reader.Read();
-								xmlDate = reader.Value.ToString();
+								xmlDate = reader.Value;
 								break;
 							case "DocumentType":
 								reader.Read();
-								xmlDocType = reader.Value.ToString();
+								xmlDocType = reader.Value;
 								break;
 							case "SEQUENCE":
 								reader.Read();
-								xmlSeq = reader.Value.ToString();
+								xmlSeq = reader.Value;
 								break;
 							default:
 								break;
